@@ -38,6 +38,7 @@ class ServerImpl : IDisposable
 
 			if (Program.GetCmdLineArgValue("port:", args, out portStr))
 			{
+				GetParamsFromAdminDatabase(out thePort, out getLicenseRequests, out getEngineRequests);
 				thePort = Convert.ToInt32(portStr);
 				Log.LogMessage(String.Format("Listening on port {0} as specified by the command line.", thePort));
 			}

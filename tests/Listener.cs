@@ -1,6 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 
 // Runs schedlistener.exe under mono, as the program runs, in a fresh folder holding its m_config.
 
@@ -13,6 +18,11 @@ class Listener : IDisposable
 	public int ExitCode;
 
 	private Process process_;
+
+	static Listener()
+	{
+		ChannelServices.RegisterChannel(new TcpChannel(), false);
+	}
 
 	/// <param name="config"> rows of m_config, or null for none.</param>
 	/// <param name="args"> command line of the program.</param>
@@ -35,6 +45,26 @@ class Listener : IDisposable
 		string line;
 		while (!Output.EndsWith("Press Enter to terminate...\n") && (line = process_.StandardOutput.ReadLine()) != null)
 			Output += line + "\n";
+	}
+
+	public static string Rows(string engineServerHost, string licenseServerHost, object schedServerPort)
+	{
+		return String.Format("EngineServerHost={0}\nLicenseServerHost={1}\nSchedServerPort={2}\n",
+			engineServerHost, licenseServerHost, schedServerPort);
+	}
+
+	public static int FreePort()
+	{
+		TcpListener socket = new TcpListener(IPAddress.Loopback, 0);
+		socket.Start();
+		int port = ((IPEndPoint)socket.LocalEndpoint).Port;
+		socket.Stop();
+		return port;
+	}
+
+	public static T Connect<T>(int port, string service)
+	{
+		return (T)Activator.GetObject(typeof(T), String.Format("tcp://localhost:{0}/{1}", port, service));
 	}
 
 	// Stops the program with a line on its standard input, if it waits for one.
