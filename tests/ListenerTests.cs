@@ -87,5 +87,23 @@ public class ListenerTests
 			Assert.Equal(0, listener.ExitCode);
 		}
 	}
+
+	[Fact]
+	public void LicenseServerRefusesEveryLicense()
+	{
+		int port = Listener.FreePort();
+		using (Listener listener = new Listener(Listener.Rows("", thisHost, port), ""))
+		{
+			ISchedulerLicenseServer licenseServer = Listener.Connect<ISchedulerLicenseServer>(port, "SchedulerLicenseServer");
+			DateTime serverTime = DateTime.FromOADate(licenseServer.GetServerDateTime());
+			Assert.InRange(serverTime, DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+
+			licenseServer.AddServerTransaction("client", "transaction");
+			Assert.Equal("", licenseServer.GetServerTransaction("client"));
+			Assert.Equal("This license server stand-in grants no license.", licenseServer.GetInfo());
+			Assert.Equal("not used anymore", licenseServer.ValidateExtension("extension"));
+			listener.Stop();
+		}
+	}
 }
 }
