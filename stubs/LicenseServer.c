@@ -29,7 +29,7 @@ void AddServerTransaction2(const char *AClientID, const char *ALicenceTransactio
 {
 }
 
-// Writes its line into the caller's buffer; the returned string is freed by the caller: NULL.
+// Writes its line into the caller's buffer and returns NULL: the caller frees a returned string.
 
 char *GetInfo2(char *buffer, int bufferLen)
 {
