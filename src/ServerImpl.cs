@@ -39,6 +39,8 @@ class ServerImpl : IDisposable
 			if (Program.GetCmdLineArgValue("port:", args, out portStr))
 			{
 				GetParamsFromAdminDatabase(out thePort, out getLicenseRequests, out getEngineRequests);
+				if (!getEngineRequests && !getLicenseRequests)
+					throw new ApplicationException("The administration database does not configure this computer as processing \nrequests of any kind.");
 				thePort = Convert.ToInt32(portStr);
 				Log.LogMessage(String.Format("Listening on port {0} as specified by the command line.", thePort));
 			}

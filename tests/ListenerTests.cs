@@ -59,14 +59,15 @@ public class ListenerTests
 	[Fact]
 	public void RefusesToStartWithoutDatabaseRoleOrPort()
 	{
-		AssertRefused(null, "The administration database (file m_config) cannot be opened.");
-		AssertRefused(Listener.Rows("othercomputer", "othercomputer", 3412), "does not configure this computer");
-		AssertRefused(Listener.Rows(thisHost, thisHost, ""), "The port on which listening is not defined.");
+		AssertRefused(null, "", "The administration database (file m_config) cannot be opened.");
+		AssertRefused(Listener.Rows("othercomputer", "othercomputer", 3412), "", "does not configure this computer");
+		AssertRefused(Listener.Rows("othercomputer", "othercomputer", 3412), "/port:" + Listener.FreePort(), "does not configure this computer");
+		AssertRefused(Listener.Rows(thisHost, thisHost, ""), "", "The port on which listening is not defined.");
 	}
 
-	private static void AssertRefused(string config, string error)
+	private static void AssertRefused(string config, string args, string error)
 	{
-		using (Listener listener = new Listener(config, ""))
+		using (Listener listener = new Listener(config, args))
 		{
 			listener.Stop();
 			Assert.Contains(error, listener.Output);
