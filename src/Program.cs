@@ -23,20 +23,20 @@ class Program
 
 	static void Main(string[] args)
 	{
-		string serviceName;
+		string argValue;
 
 		// '/install' or '/uninstall' ?
 
-		if (GetCmdLineArgValue("install", args, out serviceName))
+		if (GetCmdLineArgValue("install", args, out argValue))
 		{
 			// Install the service.
 			Install(true, false);
 		}
-		else if (GetCmdLineArgValue("uninstall", args, out serviceName))
+		else if (GetCmdLineArgValue("uninstall", args, out argValue))
 		{
 			// Uninstall the service.
 			bool clearLicenseHost = false;
-			if (GetCmdLineArgValue("clearlicensehost", args, out serviceName))
+			if (GetCmdLineArgValue("clearlicensehost", args, out argValue))
 				clearLicenseHost = true;
 
 			Install(false, clearLicenseHost);
@@ -47,7 +47,7 @@ class Program
 
 			ServiceBase.Run(new ServerService());
 		}
-		else if (GetCmdLineArgValue("?", args, out serviceName) || GetCmdLineArgValue("help", args, out serviceName))
+		else if (GetCmdLineArgValue("?", args, out argValue) || GetCmdLineArgValue("help", args, out argValue))
 		{
 			// Show usage
 			ShowUsage();
@@ -81,10 +81,10 @@ class Program
 	{
 		foreach (string commandLineArg in cmdLineArgs)
 		{
-			string tmp = commandLineArg.ToLower();
-			if ((tmp.StartsWith("/" + arg) || tmp.StartsWith("-" + arg)))
+			string lowerCaseArg = commandLineArg.ToLower();
+			if ((lowerCaseArg.StartsWith("/" + arg) || lowerCaseArg.StartsWith("-" + arg)))
 			{
-				val = tmp.Substring(1 + arg.Length, tmp.Length - (arg.Length + 1));
+				val = lowerCaseArg.Substring(1 + arg.Length, lowerCaseArg.Length - (arg.Length + 1));
 				return true;
 			}
 		}
