@@ -159,8 +159,7 @@ Example: {0} /port:3412
 											  listenPort,          listenPort.Capacity);
 
 			StringBuilder errorMessage = new StringBuilder(250);
-			int errorMessageBufferLen = errorMessage.Capacity;
-			SetSocketLicenseServerConnectionParams("" , listenPort.ToString(), errorMessage, errorMessageBufferLen);
+			SetSocketLicenseServerConnectionParams("" , listenPort.ToString(), errorMessage, errorMessage.Capacity);
 
 			if (errorMessage.ToString().Length > 0)
 				throw new ApplicationException(errorMessage.ToString());

@@ -49,9 +49,8 @@ class ServerImpl : IDisposable
 				// Port number not specified on the command line: use value from
 				// the administration database.
 				GetParamsFromAdminDatabase(out thePort, out getLicenseRequests, out getEngineRequests);
-				string noServiceToStart = "The administration database does not configure this computer as processing \nrequests of any kind.";
 				if (!getEngineRequests && !getLicenseRequests)
-					throw new ApplicationException(noServiceToStart);
+					throw new ApplicationException("The administration database does not configure this computer as processing \nrequests of any kind.");
 
 				if (thePort > 0)
 					Log.LogMessage(String.Format("Listening on port {0} as specified in the administration database.", thePort));
