@@ -15,7 +15,7 @@ using DORVODOR;
 
 class ServerImpl : IDisposable
 {
-	// These names must be kept in sync with the actual exeutable names:
+	// These names must be kept in sync with the actual executable names:
 
 	private const string schedlistenerexe   = "schedlistener.exe";
 	private const string licenseserverexe   = "licenseserver.exe";
